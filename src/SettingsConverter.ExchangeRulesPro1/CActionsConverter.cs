@@ -18,6 +18,19 @@ namespace SettingsConverter.ExchangeRulesPro1
 
 			m_multimethods.Add<ER.Shared.Settings.Actions.CRuleActionInsertDisclaimer>(Proceed);
 			m_multimethods.Add<Legacy.CRuleActionInsertDisclaimer>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionModifySubject>(Proceed);
+			m_multimethods.Add<Legacy.CRuleActionAutoRespond>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionForwardMessage>(Proceed);
+			m_multimethods.Add<Settings.Actions.RemoveAttachments.CRuleActionRemoveAttachments>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionSenderAddressRewrite>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionRemoveContent>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionAddRecipients>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionRemoveStationery>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionRemoveKeyword>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionForceEmailFormat>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionBlockMessage>(Proceed);
+			m_multimethods.Add<Legacy.CRuleActionCompressAttachments>(Proceed);
+			m_multimethods.Add<Settings.Actions.CRuleActionAddAttachment>(Proceed);
 		}
 
 		private static EnumEditSubjectPosition Convert(CRuleActionModifySubject.EnumEditSubjectPosition position)

@@ -4,7 +4,7 @@ using ER.Shared.RulesProcessor.Parser;
 using ER.Shared.Settings;
 using ER.Shared.Settings.Actions;
 using ER.Shared.Settings.Disclaimers;
-using SettingsConverter.ExchangeRulesPro1.Legacy;
+using Legacy;
 using System.IO;
 
 namespace SettingsConverter.ExchangeRulesPro1

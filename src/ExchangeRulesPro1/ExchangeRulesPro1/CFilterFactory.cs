@@ -1,6 +1,6 @@
 using C2Common.AD;
 using C2Common.Extensions;
-using C2Patterns;
+using EVVEREL.Patterns;
 using ER.Shared.Settings.Conditions;
 using ER.Shared.Settings.Conditions.UserFilters;
 using ER.Shared.Settings.Filters;
@@ -35,6 +35,8 @@ namespace SettingsConverter.ExchangeRulesPro1
 			this.m_multimethods.Add<CRuleConditionSenderIs>(this.ProceedInner);
 			this.m_multimethods.Add<CRuleConditionFindKeywords>(this.ProceedInner);
 			this.m_multimethods.Add<ER.Shared.Settings.CRuleConditionsGroup>(this.ProceedInner);
+			this.m_multimethods.Add<Settings.Conditions.CRuleConditionAttachments>(this.ProceedInner);
+			this.m_multimethods.Add<Settings.Conditions.CRuleConditionFindContent>(this.ProceedInner);
 		}
 
 		#endregion

@@ -1,5 +1,5 @@
 using System;
-using C2.Patterns;
+using EVVEREL.Patterns;
 using ER.Shared.Placeholders;
 using SettingsConverter.ExchangeRulesPro1.Extensions;
 

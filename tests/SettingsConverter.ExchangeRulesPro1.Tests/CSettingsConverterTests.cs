@@ -1,0 +1,105 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using AD;
+using ER.Shared.Settings.Conditions;
+using ER.Shared.Settings.Conditions.UserFilters;
+using Legacy.Version26.Security;
+using Settings.Phrases;
+using SettingsConverter.Common;
+using SettingsServer.Lib;
+using Xunit;
+
+namespace SettingsConverter.ExchangeRulesPro1.Tests
+{
+	public class CSettingsConverterTests
+	{
+		static Legacy.CSettings TwoRulesSettings()
+		{
+			var settings = new Legacy.CSettings();
+			var sender = new CRuleConditionSenderIs();
+			sender.Filters.Add(new CUserFilterInternalUser());
+			var compress = new Legacy.CRuleActionCompressAttachments { CompressionTreshold = 2048 };
+			settings.Rules.Add(CSettingsFolder.Rule("Compress: internal", sender, compress));
+			settings.Rules.Add(CSettingsFolder.Rule("Block", new Settings.Actions.CRuleActionBlockMessage()));
+			settings.AdvancedSettings.SplitMessages = true;
+			settings.SettingsSentItemsUpdate.Scope = Legacy.EnumSiuUsersScope.UpdateExceptUsers;
+			settings.SettingsSentItemsUpdate.Filters.Add(new ADDistinguishedName("CN=Ann,DC=example,DC=com"));
+			settings.SettingsSentItemsUpdate.SaveAllCopiesOfMessage = true;
+			settings.SettingsSentItemsUpdate.ReplaceOutlookCopyOfMessage = false;
+			return settings;
+		}
+
+		static CPhrasesDatabase Phrases()
+		{
+			var container = new CPhrasesContainer { Name = "Swearing", ContainsOffensiveLanguage = true };
+			container.Add(new CPhrase("darn"));
+			container.Add(new CPhrase("heck"));
+			return new CPhrasesDatabase { container };
+		}
+
+		static CConfiguration ServerSettings()
+		{
+			var configuration = new CConfiguration();
+			var user = new CSecurityDescUser { DistinguishedName = new ADDistinguishedName("CN=Ann,DC=example,DC=com") };
+			user.AdvancedRights.Add("Block", new CRuleAccessRights { CanEdit = true, Visible = true });
+			configuration.AllowedUsers.Add(user);
+			configuration.AllowedUsers.Add(new CSecurityDescGroup { DistinguishedName = new ADDistinguishedName("CN=Admins,DC=example,DC=com") });
+			var external = new CSecurityDescExternalUser { UserName = "bob", UserPassword = "secret" };
+			external.AdvancedRights.Add("Compress: internal", new CRuleAccessRights { CanDelete = true });
+			configuration.AllowedUsers.Add(external);
+			return configuration;
+		}
+
+		static void AssertConverted(CConversionResult result, CConversionTrace trace)
+		{
+			Assert.Equal(new[] { "Compress: internal", "Block" }, result.EngineSettings.Rules.Select(rule => rule.Name));
+			var compress = Assert.IsType<Settings.Actions.ActionCompressAttachments>(result.EngineSettings.Rules[0].Actions.Single());
+			Assert.Equal(2048, compress.CompressionTreshold);
+			Assert.IsType<ER.Shared.Settings.Filters.FilterUserInternal>(result.EngineSettings.Rules[0].Filters.Single());
+			Assert.IsType<Settings.Actions.ActionBlockMessage>(result.EngineSettings.Rules[1].Actions.Single());
+
+			Assert.True(result.AdvancedSettings.SplitMessages);
+			Assert.Equal(Legacy.Version29.SentItemsUpdate.EnumSiuUsersScope.ExceptSelected, result.SentItemsUpdaterSettings.UsersScope);
+			Assert.Equal(new[] { "CN=Ann,DC=example,DC=com" }, result.SentItemsUpdaterSettings.FilterUsers);
+			Assert.True(result.SentItemsUpdaterSettings.CreateAllCopies);
+			Assert.False(result.SentItemsUpdaterSettings.ReplaceOutlookCopy);
+
+			var phrases = Assert.Single(result.Phrases);
+			Assert.Equal("Swearing", phrases.Name);
+			Assert.True(phrases.ContainsOffensiveLanguage);
+			Assert.Equal(new[] { "darn", "heck" }, phrases.Select(phrase => phrase.Text));
+
+			Assert.True(result.SecuritySettings.SecurityEnabled);
+			Assert.Equal(3, result.SecuritySettings.AllowedUsers.Count);
+			var user = Assert.IsType<SecurityDescUser>(result.SecuritySettings.AllowedUsers[0]);
+			Assert.Equal("LDAP://CN=Ann,DC=example,DC=com", user.Entry.Path);
+			var userRights = Assert.Single(user.Rights.CustomRulesRights);
+			Assert.Equal("Block", userRights.RuleName);
+			Assert.True(userRights.CanEdit && userRights.Visible && !userRights.CanDelete);
+			Assert.Equal("LDAP://CN=Admins,DC=example,DC=com", Assert.IsType<SecurityDescGroup>(result.SecuritySettings.AllowedUsers[1]).Entry.Path);
+			var external = Assert.IsType<SecurityDescExternalUser>(result.SecuritySettings.AllowedUsers[2]);
+			Assert.Equal("bob", external.UserName);
+			Assert.True(Assert.Single(external.Rights.CustomRulesRights).CanDelete);
+
+			Assert.Contains(trace, item => item.Name == "Compress: internal" && item.State == EnumConversionResultState.Success);
+			Assert.Contains(trace, item => item.Name == "Block" && item.State == EnumConversionResultState.Success);
+		}
+
+		[Fact]
+		public void ConvertsSettingsFolder()
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				string strPath = folder.WriteSettings(TwoRulesSettings());
+				folder.WritePhrases(Phrases());
+				folder.WriteServerSettings(ServerSettings());
+
+				var converter = new CSettingsConverterExchangeRulesPro1();
+				Assert.True(converter.CanConvert(strPath));
+				var trace = new CConversionTrace();
+				AssertConverted(converter.Proceed(strPath, trace, new CListLog()), trace);
+			}
+		}
+	}
+}
