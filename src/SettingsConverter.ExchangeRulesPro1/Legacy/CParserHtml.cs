@@ -47,6 +47,7 @@ namespace Legacy
 		}
 		public void Proceed(string strHtml)
 		{
+			m_strResult = string.Empty;
 			try
 			{
 				strHtml = this.AddDivWithBodyStyle(strHtml);

@@ -201,7 +201,7 @@ namespace Legacy
 				encoding = Encoding.GetEncoding(iCodepage);
 			}
 			var processor = new CRtfProcessorEx(encoding.GetBytes(strRtf), encoding.CodePage);
-			var strText = processor.GetRTF();
+			var strText = processor.GetText();
 
 
 			return string.IsNullOrEmpty(strText);
