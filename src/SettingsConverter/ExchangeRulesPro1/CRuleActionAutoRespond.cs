@@ -136,7 +136,7 @@ namespace Legacy
 			if(iVersion >= 3)
 			{
 				m_strDataDirPath = SafeDeserializeString(info, "DataDirPath");
-				m_templateHtml.TemplateFilePath = SafeDeserializeString(info, "HtmlTemplatePath");
+				m_templateHtml.TemplateFilePath = SafeDeserializeString(info, "HtmlTemplatePathTop");
 			}
 		}
 
