@@ -9,6 +9,7 @@ using Settings.Conditions;
 using Settings.Filters;
 using Settings.Phrases;
 using Xunit;
+using RemoveAttachments = Settings.Actions.RemoveAttachments;
 using LocationOld = ER.Shared.Settings.Phrases.EnumTextSearchLocation;
 
 namespace SettingsConverter.ExchangeRulesPro1.Tests
@@ -47,9 +48,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			return size.Size + size.Unit.ToString() + (size.Enabled ? "" : "(off)");
 		}
 
-		/// <summary>
-		/// Body, which Mono names Message (its alias).
-		/// </summary>
+		// Body, which Mono names Message (its alias)
 		static string Where(Settings.Phrases.EnumTextSearchLocation location)
 		{
 			return location == Settings.Phrases.EnumTextSearchLocation.Body ? "Body" : location.ToString();
@@ -83,14 +82,10 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 
 		static CRuleConditionAttachments Attachments(CRuleConditionAttachments.EnumAttachmentFilter type)
 		{
-			var condition = new CRuleConditionAttachments { AtachmentFilterType = type };
-			condition.FilenameCollection.Add(new Settings.Actions.RemoveAttachments.CAttachmentsFilenamesCollection { Name = "Programs" });
+			var condition = new CRuleConditionAttachments { AtachmentFilterType = type, SizeDesc = { SizeAtLeast = 10, SizeAtLeastEnable = true, SizeAtMost = 2,
+				SizeAtMostPrefix = RemoveAttachments.CAttachmentsSizeDesc.EnumAttachmentSizePrefix.MegaBytes, WhatToCheck = RemoveAttachments.CAttachmentsSizeDesc.EnumWhatToCheck.Together } };
+			condition.FilenameCollection.Add(new RemoveAttachments.CAttachmentsFilenamesCollection { Name = "Programs" });
 			condition.FilenameCollection[0].AddRange(new[] { "*.exe", "*.bat" });
-			condition.SizeDesc.SizeAtLeast = 10;
-			condition.SizeDesc.SizeAtLeastEnable = true;
-			condition.SizeDesc.SizeAtMost = 2;
-			condition.SizeDesc.SizeAtMostPrefix = Settings.Actions.RemoveAttachments.CAttachmentsSizeDesc.EnumAttachmentSizePrefix.MegaBytes;
-			condition.SizeDesc.WhatToCheck = Settings.Actions.RemoveAttachments.CAttachmentsSizeDesc.EnumWhatToCheck.Together;
 			return condition;
 		}
 

@@ -51,7 +51,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			return configuration;
 		}
 
-		static void AssertConverted(CConversionResult result, CConversionTrace trace)
+		static void AssertConverted(CConversionResult result, CConversionTrace trace, EnumConversionResultState ruleState = EnumConversionResultState.Success)
 		{
 			Assert.Equal(new[] { "Compress: internal", "Block" }, result.EngineSettings.Rules.Select(rule => rule.Name));
 			var compress = Assert.IsType<Settings.Actions.ActionCompressAttachments>(result.EngineSettings.Rules[0].Actions.Single());
@@ -70,6 +70,12 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			Assert.True(phrases.ContainsOffensiveLanguage);
 			Assert.Equal(new[] { "darn", "heck" }, phrases.Select(phrase => phrase.Text));
 
+			Assert.Contains(trace, item => item.Name == "Compress: internal" && item.State == ruleState);
+			Assert.Contains(trace, item => item.Name == "Block" && item.State == ruleState);
+		}
+
+		static void AssertAccessRights(CConversionResult result)
+		{
 			Assert.True(result.SecuritySettings.SecurityEnabled);
 			Assert.Equal(3, result.SecuritySettings.AllowedUsers.Count);
 			var user = Assert.IsType<SecurityDescUser>(result.SecuritySettings.AllowedUsers[0]);
@@ -81,24 +87,121 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			var external = Assert.IsType<SecurityDescExternalUser>(result.SecuritySettings.AllowedUsers[2]);
 			Assert.Equal("bob", external.UserName);
 			Assert.True(Assert.Single(external.Rights.CustomRulesRights).CanDelete);
+		}
 
-			Assert.Contains(trace, item => item.Name == "Compress: internal" && item.State == EnumConversionResultState.Success);
-			Assert.Contains(trace, item => item.Name == "Block" && item.State == EnumConversionResultState.Success);
+		/// <summary>
+		/// A settings folder (or its archive) as the ER Pro 1 converter takes it, converted and checked.
+		/// </summary>
+		static void AssertConvertsFolder(string strPath)
+		{
+			var converter = new CSettingsConverterExchangeRulesPro1();
+			Assert.True(converter.CanConvert(strPath));
+			var trace = new CConversionTrace();
+			var result = converter.Proceed(strPath, trace, new CListLog());
+			AssertConverted(result, trace);
+			AssertAccessRights(result);
+		}
+
+		static string WriteFolder(CSettingsFolder folder)
+		{
+			folder.WritePhrases(Phrases());
+			folder.WriteServerSettings(ServerSettings());
+			return folder.WriteSettings(TwoRulesSettings());
 		}
 
 		[Fact]
 		public void ConvertsSettingsFolder()
 		{
 			using (var folder = new CSettingsFolder())
-			{
-				string strPath = folder.WriteSettings(TwoRulesSettings());
-				folder.WritePhrases(Phrases());
-				folder.WriteServerSettings(ServerSettings());
+				AssertConvertsFolder(WriteFolder(folder));
+		}
 
-				var converter = new CSettingsConverterExchangeRulesPro1();
+		[Fact]
+		public void ConvertsC2safArchive()
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				WriteFolder(folder);
+				string strZip = Path.GetTempFileName(), strArchive = Path.Combine(folder.Root, "settings.c2saf");
+				File.Delete(strZip);
+				File.Delete(strArchive);
+				ZipFile.CreateFromDirectory(folder.Root, strZip);
+				File.Move(strZip, strArchive);
+				AssertConvertsFolder(strArchive);
+			}
+		}
+
+		[Fact]
+		public void ConvertsErdExport()
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				string strPath = folder.WriteErd(TwoRulesSettings(), Phrases());
+				var converter = new CSettingsConverterExchangeRulesPro1Erd();
 				Assert.True(converter.CanConvert(strPath));
 				var trace = new CConversionTrace();
-				AssertConverted(converter.Proceed(strPath, trace, new CListLog()), trace);
+				var result = converter.Proceed(strPath, trace, new CListLog());
+				AssertConverted(result, trace, EnumConversionResultState.Converted);
+				Assert.Null(result.SecuritySettings);
+			}
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void PhrasesConverterTakesOnlyItsOwnFormat(bool bErd)
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				string strDat = folder.WritePhrases(Phrases()), strErd = folder.WriteErd(new Legacy.CSettings(), Phrases());
+				CPhrasesConverter converter = bErd ? new CPhrasesConverterExchangeRulesPro1Erd() : (CPhrasesConverter)new CPhrasesConverterExchangeRulesPro1();
+				Assert.False(converter.CanConvert(bErd ? strDat : strErd));
+				Assert.True(converter.CanConvert(bErd ? strErd : strDat));
+				var phrases = Assert.Single(converter.Proceed(bErd ? strErd : strDat, new CConversionTrace(), new CListLog()));
+				Assert.Equal(new[] { "darn", "heck" }, phrases.Select(phrase => phrase.Text));
+			}
+		}
+
+		[Theory]
+		[InlineData(0, null)]
+		[InlineData(1, null)]
+		[InlineData(4, null)]
+		[InlineData(1, "{00000000-0000-0000-0000-000000000000}")]
+		public void RefusesMissingFileVersionOutOfRangeAndWrongSignature(int iVersion, string strSignature)
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				string strPath = strSignature != null ? folder.WriteErd(TwoRulesSettings(), Phrases(), strSignature)
+					: iVersion == 0 ? Path.Combine(folder.Root, "none.dat") : folder.WriteSettings(TwoRulesSettings(), iVersion);
+				Assert.False(new CSettingsConverterExchangeRulesPro1().CanConvert(strPath));
+				Assert.False(new CSettingsConverterExchangeRulesPro1Erd().CanConvert(strPath));
+			}
+		}
+
+		[Fact]
+		public void RuleThatFailsIsTracedAndOthersConvert()
+		{
+			var settings = TwoRulesSettings();
+			settings.Rules.Insert(0, CSettingsFolder.Rule("Attach", new Settings.Actions.CRuleActionAddAttachment { FilesSource = (Settings.Actions.CRuleActionAddAttachment.EnumFilesSource)7 }));
+			using (var folder = new CSettingsFolder())
+			{
+				var trace = new CConversionTrace();
+				var log = new CListLog();
+				var result = new CSettingsConverterExchangeRulesPro1().Proceed(folder.WriteSettings(settings), trace, log);
+				Assert.Equal(new[] { "Compress: internal", "Block" }, result.EngineSettings.Rules.Select(rule => rule.Name));
+				Assert.Contains(trace, item => item.Name == "Attach" && item.State == EnumConversionResultState.Error && item.Message == "Not supported enum value");
+				Assert.Contains("Not supported enum value", log.Messages);
+			}
+		}
+
+		[Fact]
+		public void EmptyFileConvertsToNothing()
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				File.WriteAllBytes(folder.RulesDatPath, new byte[0]);
+				Assert.Null(new CSettingsConverterExchangeRulesPro1().Proceed(folder.RulesDatPath, new CConversionTrace(), new CListLog()));
+				Assert.Null(new CSettingsConverterExchangeRulesPro1Erd().Proceed(folder.RulesDatPath, new CConversionTrace(), new CListLog()));
 			}
 		}
 	}
