@@ -150,6 +150,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			target.Top.Options.RemoveExistingDisclaimer		= options.Top.RemoveExistingDisclaimer;
 
 			//	Bottom
+			rtfProc = new CRtfProcessor( rtfProc.Calculator );
 			if( !string.IsNullOrEmpty( pureTextTemplate.Bottom.MarkupTemplateText ) )
 			{
 				rtfProc.PutRTF( pureTextTemplate.Bottom.MarkupTemplateText );
@@ -188,6 +189,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			target.Top.Options.RemoveExistingDisclaimer		= options.Top.RemoveExistingDisclaimer;
 
 			//	Bottom
+			rtfProc = new CRtfProcessor( rtfProc.Calculator );
 			if( !string.IsNullOrEmpty( rtfTemplate.Bottom.TemplateText ) )
 			{
 				rtfProc.PutRTF( rtfTemplate.Bottom.TemplateText );
