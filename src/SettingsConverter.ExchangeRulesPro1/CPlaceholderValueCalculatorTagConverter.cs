@@ -44,12 +44,12 @@ namespace SettingsConverter.ExchangeRulesPro1
 		}
 
 		/// <summary>
-		/// A link placeholder: in HTML its tag, elsewhere a link named strLinkName that points at the tag.
+		/// A link placeholder: in RTF a link named strLinkName that points at the tag, elsewhere (HTML, plain text) its tag.
 		/// </summary>
 		string AddLinkablePlaceholder(string strLinkName)
 		{
 			string strTag = m_placeholdersCollectionEx.Add(m_convertedPlaceholder);
-			m_result = m_format == EnumMailFormat.HTML
+			m_result = m_format != EnumMailFormat.RTF
 				? CreateValue(strTag)
 				: new CPlaceholderValueString(string.Format("<a href=\"{0}\">{1}</a>", strTag, strLinkName), EnumMailFormat.HtmlText);
 			return strTag;
