@@ -132,11 +132,9 @@ namespace ER.Shared.Settings
 		public CDescriptionPartLink(string strText, object owner)
 		{
 			Text = strText;
-			Owner = owner;
 		}
 
 		public string Text { get; private set; }
-		public object Owner { get; private set; }
 	}
 
 	public class CDescription : List<IDescriptionPart>
