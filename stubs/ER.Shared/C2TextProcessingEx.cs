@@ -127,7 +127,7 @@ namespace C2TextProcessingEx
 			{ "emspace", " " }, { "enspace", " " }, { "qmspace", " " } };
 
 		private readonly Encoding m_encoding;	// encoding of the RTF text itself
-		private readonly Encoding m_ansi;		// code page of \'hh escapes (the same unless the text is in a Unicode encoding)
+		private readonly Encoding m_ansi;		// code page of \'hh escapes: the RTF's own \ansicpg, else the one handed in (1252 for a Unicode one)
 		private readonly CRtfGroup m_root;
 		private int m_iDelimiter = -1;	// output position just after a control word's delimiter space
 		#endregion
@@ -138,7 +138,7 @@ namespace C2TextProcessingEx
 			catch (Exception) { m_encoding = Encoding.GetEncoding(1252); }
 			int iCp = m_encoding.CodePage;
 			m_ansi = iCp == 65001 || iCp == 65000 || iCp == 1200 || iCp == 1201 || iCp == 12000 || iCp == 12001 ? Encoding.GetEncoding(1252) : m_encoding;
-			m_root = Parse(rtf ?? new byte[0]);
+			m_root = Parse(rtf ?? new byte[0], ref m_ansi);
 		}
 
 		#region Public Methods
@@ -253,7 +253,8 @@ namespace C2TextProcessingEx
 
 		public void InsertRTF(int index, byte[] rtf, bool isMultiDisclaimer)
 		{
-			CRtfGroup other = DocGroup(Parse(rtf ?? new byte[0]));
+			Encoding ansi = m_ansi;
+			CRtfGroup other = DocGroup(Parse(rtf ?? new byte[0], ref ansi));
 			CRtfGroup body = new CRtfGroup();
 			foreach (CRtfNode node in other.m_children)
 			{
@@ -284,14 +285,16 @@ namespace C2TextProcessingEx
 		#endregion
 
 		#region Parsing
-		private CRtfGroup Parse(byte[] data)
+		// Parses RTF; 'ansi' decodes \'hh escapes until the RTF names its own code page (\ansicpgN), and is left at that.
+		private CRtfGroup Parse(byte[] data, ref Encoding ansi)
 		{
 			CRtfGroup root = new CRtfGroup { m_bRoot = true }, cur = root;
 			List<byte> bytes = new List<byte>();
 			StringBuilder chars = new StringBuilder();
 			int iSkip = 0, i = 0;
 			bool bHexBytes = false;
-			Action flushBytes = () => { if (bytes.Count > 0) { chars.Append((bHexBytes ? m_ansi : m_encoding).GetString(bytes.ToArray())); bytes.Clear(); } };
+			Encoding hexAnsi = ansi;
+			Action flushBytes = () => { if (bytes.Count > 0) { chars.Append((bHexBytes ? hexAnsi : m_encoding).GetString(bytes.ToArray())); bytes.Clear(); } };
 			Action<byte, bool> addByte = (v, bHex) =>
 			{
 				if (v < 0x80 && !bHex) bHex = bHexBytes;
@@ -352,6 +355,7 @@ namespace C2TextProcessingEx
 						flush();
 						if (strWord == "bin") { i = (int)Math.Min(data.Length, (long)i + Math.Max(0, iParam)); continue; }
 						if (strWord == "uc") cur.m_iUc = Math.Max(0, iParam);
+						if (strWord == "ansicpg") try { hexAnsi = Encoding.GetEncoding(iParam); } catch (Exception) { }
 						if (m_destinations.Contains(strWord) && !cur.m_bRoot && cur.m_children.TrueForAll(n => (n as CRtfControl)?.m_strWord == "*"))
 							cur.m_bSkip = true;
 						cur.Add(new CRtfControl { m_strWord = strWord, m_bHasParam = bHasParam, m_iParam = iParam });
@@ -383,12 +387,14 @@ namespace C2TextProcessingEx
 				else addByte(b, false);
 			}
 			flush();
+			ansi = hexAnsi;
 			return root;
 		}
 
 		private List<CRtfNode> ParseFragment(string strRtf)
 		{
-			CRtfGroup root = Parse(m_encoding.GetBytes(strRtf));
+			Encoding ansi = m_ansi;
+			CRtfGroup root = Parse(m_encoding.GetBytes(strRtf), ref ansi);
 			List<CRtfNode> nodes = new List<CRtfNode>(root.m_children);
 			root.m_children.Clear();
 			return nodes;

@@ -45,9 +45,12 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			Assert.Equal(new object[] { 7, "<TD width=2>" }, new object[] { tag.Index, tag.Value });
 			Assert.Null(CHtmlHelpers.FindHtmlTag("th", "<td>"));
 			Assert.Null(CHtmlHelpers.FindHtmlTag("(", "<(>"));
+			Assert.Equal("<b>", CHtmlHelpers.FindHtmlTag("b", "<p>Hi<br>there <b>Sam</b></p>").Value);
 			Assert.Equal("a &lt;b&gt; &amp;amp; c", CHtmlHelpers.EscapeHtmlEntities("a <b> &amp; c"));
 			Assert.Equal("~&#xE9;&#x20AC;", CHtmlHelpers.EncodeHtmlEntities("~\u00e9\u20ac", true));
 			Assert.Equal("~&#233;&#8364;", CHtmlHelpers.EncodeHtmlEntities("~\u00e9\u20ac", false));
+			Assert.Equal("Music &#119070;", CHtmlHelpers.EncodeHtmlEntities("Music \U0001D11E", false));
+			Assert.Equal("Music &#x1D11E;", CHtmlHelpers.EncodeHtmlEntities("Music \U0001D11E", true));
 		}
 
 		[Fact]
@@ -65,6 +68,18 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			Assert.Equal("<img src=\"/pics/a.png\"><IMG SRC = \"/base/b/c.gif\"><img src='d.jpg'>",
 				CHtmlHelpers.ReplaceImagesPathToAbsolute(strHtml, "/base/template.html"));
 			Assert.Equal("<p>x</p>", CHtmlHelpers.ReplaceImagesPathToAbsolute("<p>x</p>", "/base/template.html"));
+		}
+
+		[Fact]
+		public void RewritesAnImageUsedTwiceOnce()
+		{
+			string strHtml = "<p><img src=\"dot.gif\">Sales<img src=\"dot.gif\">Support</p>";
+			Assert.Equal(new Dictionary<string, string> { { "dot.gif", "/base/dot.gif" } },
+				CHtmlHelpers.ChangePathsToAbsolute(CHtmlHelpers.ExtractAllImagesPath(strHtml), "/base"));
+			Assert.Equal("<p><img src=\"Images/dot.gif\">Sales<img src=\"Images/dot.gif\">Support</p>",
+				CHtmlHelpers.ReplaceImagesPathToRelative(strHtml, "Images"));
+			Assert.Equal("<p><img src=\"/base/dot.gif\">Sales<img src=\"/base/dot.gif\">Support</p>",
+				CHtmlHelpers.ReplaceImagesPathToAbsolute(strHtml, "/base/template.html"));
 		}
 	}
 }

@@ -51,6 +51,14 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			AssertText(strExpected, processor);
 		}
 
+		[Fact]
+		public void InsertedRtfKeepsItsOwnCodePage()
+		{
+			var processor = Processor(@"{\rtf1\ansi\ansicpg1251\deff0{\fonttbl{\f0 Arial;}}\f0 \'cf\par}");
+			processor.InsertRTF(EnumInsertPosition.Append, @"{\rtf1\ansi\ansicpg1250{\fonttbl{\f0 Arial;}}\f0 D\'eckujeme\par}");
+			AssertText("\u041F\r\nDěkujeme\r\n", processor);
+		}
+
 		[Theory]
 		[InlineData("", true)]
 		[InlineData(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red255\green0\blue0;}\f0\cf1}", true)]
@@ -63,6 +71,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 		[Theory]
 		[InlineData(@"\ansicpg1251\deff0 \'cf\'f0\'e8\'e2\'e5\'f2", "Привет")]
 		[InlineData(@"\deff0 caf\'e9 \u8364?", "café €")]
+		[InlineData(@"\ansicpg1250{\fonttbl{\f0 Arial;}}P\'f8\'edli\'9a", "Příliš")]
 		public void ReadsTextInTheCodePage(string strHeader, string strExpected)
 		{
 			AssertText(strExpected, Processor(@"{\rtf1\ansi" + strHeader + "}"));

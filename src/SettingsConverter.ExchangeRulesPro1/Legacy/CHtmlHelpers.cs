@@ -142,7 +142,7 @@ namespace Legacy
 		{
 			try
 			{
-				Regex re = new Regex(string.Format(@"<\s*{0}[^<>]*?>", strTag), RegexOptions.IgnoreCase);
+				Regex re = new Regex(string.Format(@"<\s*{0}\b[^<>]*?>", strTag), RegexOptions.IgnoreCase);
 				Match match = re.Match(strHtml);
 				if (!match.Success) return null;
 
@@ -179,7 +179,7 @@ namespace Legacy
 				}
 				else
 				{
-					int iCharValue = (int)chCurrChar;
+					int iCharValue = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : (int)chCurrChar;
 
 					if (bHexHtmlEntities)
 					{
@@ -224,7 +224,7 @@ namespace Legacy
 		public static IDictionary<string, string> ChangePathsToAbsolute(IEnumerable<string> paths, string strBasePath)
 		{
 			var dictionary = new Dictionary<string, string>();
-			foreach (var filePath in paths)
+			foreach (var filePath in paths.Distinct())
 			{
 				if (Path.IsPathRooted(filePath))
 				{
@@ -247,7 +247,7 @@ namespace Legacy
 			MatchCollection matches = re.Matches(strHtml);
 			if (matches == null || matches.Count <= 0) return strHtml;
 
-			foreach (Match match in matches)
+			foreach (Match match in matches.Cast<Match>().Reverse())
 			{
 				string strValue = match.Value;
 				string strFileName = Path.GetFileName(strValue);
@@ -255,7 +255,7 @@ namespace Legacy
 
 				string strNewPath = Path.Combine(strRelativePath, strFileName);
 
-				strHtml = strHtml.Replace(strValue, strNewPath);
+				strHtml = strHtml.Remove(match.Index, match.Length).Insert(match.Index, strNewPath);
 			}
 
 			return strHtml;
@@ -273,12 +273,12 @@ namespace Legacy
 			MatchCollection matches = re.Matches(strHtml);
 			if (matches == null || matches.Count <= 0) return strHtml;
 
-			foreach (Match match in matches)
+			foreach (Match match in matches.Cast<Match>().Reverse())
 			{
 				string strValue = match.Value;
 				string strNewPath = Path.Combine(Path.GetDirectoryName(strBaseUrl), strValue);
 
-				strHtml = strHtml.Replace(strValue, strNewPath);
+				strHtml = strHtml.Remove(match.Index, match.Length).Insert(match.Index, strNewPath);
 			}
 
 			return strHtml;
