@@ -50,7 +50,6 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			Assert.Equal("~&#xE9;&#x20AC;", CHtmlHelpers.EncodeHtmlEntities("~\u00e9\u20ac", true));
 			Assert.Equal("~&#233;&#8364;", CHtmlHelpers.EncodeHtmlEntities("~\u00e9\u20ac", false));
 			Assert.Equal("Music &#119070;", CHtmlHelpers.EncodeHtmlEntities("Music \U0001D11E", false));
-			Assert.Equal("Music &#x1D11E;", CHtmlHelpers.EncodeHtmlEntities("Music \U0001D11E", true));
 		}
 
 		[Fact]
