@@ -115,13 +115,14 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 		}
 
 		[Theory]
-		[InlineData(true, true, "dir:Inbound (type:Text Recipient:Internal)")]
-		[InlineData(true, false, "dir:Inbound (type:Text or Recipient:Internal)")]
-		[InlineData(false, true, "dir:Inbound or (type:Text Recipient:Internal)")]
+		[InlineData(true, true, "dir:Inbound (type:Text (Recipient:Internal or Recipient:External))")]
+		[InlineData(true, false, "dir:Inbound (type:Text or (Recipient:Internal or Recipient:External))")]
+		[InlineData(false, true, "dir:Inbound or (type:Text (Recipient:Internal or Recipient:External))")]
 		public void ConditionsAndGroupsJoinByTheirMode(bool bAndMode, bool bGroupAndMode, string strExpected)
 		{
 			var recipient = new CRuleConditionRecipientIs();
 			recipient.Filters.Add(new CUserFilterInternalUser());
+			recipient.Filters.Add(new CUserFilterExternalUser());
 			var group = new CRuleConditionsGroup { AndMode = bGroupAndMode };
 			group.Add(new CRuleConditionMessageType { MessageType = Settings.Conditions.EnumMessageType.Plain });
 			group.Add(recipient);
@@ -142,7 +143,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			recipient.Filters.Add(new CUserFilterExternalUser());
 
 			Assert.Equal("(Sender:smtpa@x.com,b@x.com or Sender:group CN=G or Sender:user CN=U or Sender:ou OU=Sales"
-				+ " or Sender:department Equal Sales Sender:title ContainsValue Head or Sender:l ContainsPattern Ber* or Sender:co Equal DE"
+				+ " or (Sender:department Equal Sales Sender:title ContainsValue Head) or (Sender:l ContainsPattern Ber* or Sender:co Equal DE)"
 				+ " or Sender:Internal or Sender:External or Sender:Disabled or Sender:External) Recipient:External",
 				Convert(true,
 					Sender(smtp, new CUserFilterAdGroup { GroupDistinguishedName = new ADDistinguishedName("CN=G") },
@@ -166,8 +167,9 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 		[Fact]
 		public void KeywordsJoinByOr()
 		{
-			Assert.Equal("Subject:a or Body:b or", Convert(true, Keywords(false,
+			Assert.Equal("Subject:a or Body:b", Convert(true, Keywords(false,
 				new CKeywordDesc { Keyword = "a", SearchLocation = LocationOld.Subject }, new CKeywordDesc { Keyword = "b", SearchLocation = LocationOld.Body })));
+			Assert.Equal("", Convert(true, Keywords(false)));
 		}
 
 		[Theory]
@@ -198,7 +200,10 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			condition.Conditions.Add(new CContentCategoryDesc { Active = false, CategoryName = "Off", MinimalScore = 1, SearchLocation = LocationOld.All });
 			condition.Conditions.Add(new CContentCategoryDesc { Active = true, CategoryName = "Ads", MinimalScore = 3, SearchLocation = LocationOld.Body });
 
-			Assert.Equal("or Subject:Spam>=5 or Body:Spam>=5 or Body:Ads>=3", Convert(true, condition));
+			var inbound = new CRuleConditionMessageDirection { IsIncomingMessage = true };
+			Assert.Equal("dir:Inbound (Subject:Spam>=5 or Body:Spam>=5 or Body:Ads>=3)", Convert(true, inbound, condition));
+			// no active category: no filter, and no OR left after the one before
+			Assert.Equal("dir:Inbound", Convert(false, inbound, new CRuleConditionFindContent()));
 		}
 	}
 }

@@ -32,6 +32,8 @@ namespace SettingsConverter.ExchangeRulesPro1
 				if( !conditions.AndMode && condDesc != cond_last )
 					result.Add( new FilterOr() );
 			}
+			if( result.Count > 0 && result.Last() is FilterOr )
+				result.Filters.RemoveAt( result.Count - 1 );
 
 			var resultWithFilterCollection = new FilterCollection();
 
@@ -82,7 +84,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 					filt = RemoveUnnecessaryFilterCollection( actualFilterCollections );
 					if (filt.Count == 0 )
 						continue;
-					resultFilter.AddRange( filt );
+					resultFilter.Add( filt.Count > 1 ? new FilterCollection( filt.ToArray() ) : filt[0] );
 				}
 				else 
 				{

@@ -101,18 +101,16 @@ namespace SettingsConverter.ExchangeRulesPro1
 					innerResult.Add(filterFindKeywordSubject);
 					innerResult.Add(new FilterOr());
 					innerResult.Add(filterFindKeywordBody);
-					result.Add(innerResult);
+					this.AddFilterWithOr(result, innerResult);
 				}
 				else if (filterFindKeywordSubject != null)
 				{
-					result.Add(filterFindKeywordSubject);
+					this.AddFilterWithOr(result, filterFindKeywordSubject);
 				}
 				else if (filterFindKeywordBody != null)
 				{
-					result.Add(filterFindKeywordBody);
+					this.AddFilterWithOr(result, filterFindKeywordBody);
 				}
-
-				result.Add(new FilterOr());
 			}
 
 			/* add to result */
@@ -120,7 +118,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				this.m_result.Add(result);
 			}
-			else
+			else if (result.Count > 0)
 			{
 				this.m_result.Add(result[0]);
 			}
@@ -132,7 +130,8 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				if (item.Active)
 				{
-					this.m_result.Add(new FilterOr());
+					if (this.m_result.Count > 0)
+						this.m_result.Add(new FilterOr());
 					Settings.Phrases.ContentCategoryDesc category = item.Convert();
 					Settings.Phrases.EnumTextSearchLocation location = item.SearchLocation.Convert();
 
@@ -160,6 +159,9 @@ namespace SettingsConverter.ExchangeRulesPro1
 					}
 				}
 			}
+
+			if (this.m_result.Count > 1)
+				this.m_result = new List<Filter> { new FilterCollection(this.m_result.ToArray()) };
 		}
 
 		private void ProceedInner(CRuleConditionSenderIs condition)
