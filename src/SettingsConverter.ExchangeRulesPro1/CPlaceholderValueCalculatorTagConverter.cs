@@ -38,6 +38,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 		void ProceedInner(PlaceholderSenderPhoto convertedPlaceholder)
 		{
 			string strTag = m_placeholdersCollectionEx.Add(convertedPlaceholder);
+			// CTreeExecutorHtml writes a value of format Rtf as it stands, the markup here; RawHtml it escapes
 			m_result = m_format == EnumMailFormat.HTML
 				? new CPlaceholderValueString(string.Format("<img src=\"{0}\">", strTag), EnumMailFormat.Rtf)
 				: CreateValue(strTag);

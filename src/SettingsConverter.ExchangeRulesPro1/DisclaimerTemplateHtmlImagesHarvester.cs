@@ -74,7 +74,7 @@ namespace SettingsConverter.ExchangeRulesPro1
             if (Path.IsPathRooted(strSourceFilePath))
             {
                 root = Path.GetPathRoot(strSourceFilePath);
-                strSourceFilePath = strSourceFilePath.Replace(root, string.Empty);
+                strSourceFilePath = strSourceFilePath.Substring(root.Length);
             }
 
             strSourceFilePath = strSourceFilePath.Replace("+", "%2B");

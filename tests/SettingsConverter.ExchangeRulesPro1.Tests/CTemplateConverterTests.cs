@@ -190,6 +190,23 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 			Assert.Empty(layout.Images);
 		}
 
+		[Fact]
+		public void HtmlWithoutBodyKeepsItsContentAndEachParagraphClosesBeforeItsTable()
+		{
+			var html = new CTemplateConverter().Proceed(new CDisclaimerTemplateDescHtml { TemplateText = "<p>a</p><p>b<table><tr><td>c</td></tr></table>d</p>" });
+
+			Assert.Equal("<p>a</p><p>b</P><table><tr><td>c</td></tr></table><P>d</p>", html.Content);
+		}
+
+		[Fact]
+		public void ImageUnderBaseUrlIsMadeAbsoluteUnlessItIsAUrl()
+		{
+			var parser = new Legacy.CParserHtml(Path.Combine(Path.GetTempPath(), "template.html"), null, null);
+			parser.Proceed(Html("<img src=\"http://example.com/Logo.png\"><img src=\"Logo.png\">"));
+
+			Assert.Contains("<img src=\"http://example.com/Logo.png\"><img src=\"" + Path.Combine(Path.GetTempPath(), "Logo.png") + "\">", parser.Result);
+		}
+
 		/// <summary>
 		/// A section whose template is empty, converted after one with content, gets none of it.
 		/// </summary>

@@ -184,6 +184,7 @@ namespace Legacy
 																fragment.Length);
 						iIndex++;
 						iIndex = this.FindTableBetweenParagraph(doc, iIndex, true);
+						continue;
 					}
 					else//TagClosing
 					{
@@ -211,6 +212,8 @@ namespace Legacy
 			CHtmlDocument doc = new CHtmlDocument();
 			doc.Load(strHtml);
 			var bodyTag = doc.OfType<CHtmlFragmentTagBody>().FirstOrDefault();
+			if (bodyTag == null)
+				return strHtml;
 			int iBodyIndex = doc.IndexOf(bodyTag);
 			string strBodyOpening = Regex.Replace(bodyTag.Value, "Body", "DIV", RegexOptions.IgnoreCase);
 			CHtmlFragmentTagDiv divBodyOpening = new CHtmlFragmentTagDiv("DIV", strBodyOpening, bodyTag.Index + bodyTag.Length, bodyTag.Length);

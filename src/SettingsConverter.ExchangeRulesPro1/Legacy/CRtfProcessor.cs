@@ -158,6 +158,7 @@ namespace Legacy
 					string strHexEncodedImage = BitConverter.ToString(File.ReadAllBytes(imageValue.FilePath)).Replace("-", string.Empty);
 
 					serializedPlaceholder.SetPlaceholderValueImage(img.Width, img.Height, strHexEncodedImage);
+					img.Dispose();
 				}
 			}
 

@@ -66,6 +66,8 @@ namespace Legacy
 				}
 				catch (Exception)
 				{
+					if (fragment != null)
+						m_result.AppendText(fragment.Value);
 				}
 			}
 		}
@@ -148,9 +150,9 @@ namespace Legacy
 
 		private void Proceed(CTextFragmentImage fragment)
 		{
-			string strImgSrc = fragment.FilePath.ToLower().Trim('"', '\'', ' ');
+			string strImgSrc = fragment.FilePath.Trim('"', '\'', ' ');
 
-			if (!string.IsNullOrEmpty(m_strHtmlWorkingDir))
+			if (!string.IsNullOrEmpty(m_strHtmlWorkingDir) && !Uri.IsWellFormedUriString(strImgSrc, UriKind.Absolute))
 			{
 				strImgSrc = Path.Combine(m_strHtmlWorkingDir, strImgSrc);
 			}
