@@ -42,6 +42,7 @@ namespace Legacy
 			if (collection == null)
 				return;
 			if (m_dirtyIndicator != null) m_dirtyIndicator.IsDirty = true;
+			foreach (CRuleDesc rule in collection) rule.DirtyIndicator = m_dirtyIndicator;
 			base.AddRange(collection);
 		}
 

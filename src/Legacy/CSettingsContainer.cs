@@ -44,7 +44,7 @@ namespace Legacy
 			}
 		}
 
-		public CDirtyIndicator DirtyIndicator { get; set; }
+		public CDirtyIndicator DirtyIndicator { get { return m_dirtyIndicator; } set { m_dirtyIndicator = value; } }
 		public CSettingsLogFile LogFile { get; set; }
 		protected CDirtyIndicator m_dirtyIndicator;
 		protected CSettingsVersion m_version;

@@ -50,19 +50,19 @@ namespace Legacy
 		public EnumSiuUsersScope Scope
 		{
 			get { return m_scope;}
-			set { m_scope = value;}
+			set { if (m_dirtyIndicator != null) m_dirtyIndicator.IsDirty = true; m_scope = value;}
 		}
 			
 		public System.Collections.Generic.List<ADDistinguishedName> Filters
 		{
 			get { return m_filters; }
-			set { m_filters = value;}
+			set { if (m_dirtyIndicator != null) m_dirtyIndicator.IsDirty = true; m_filters = value;}
 		}
 
 		public string AccountUser
 		{
 			get { return m_accountUser; }
-			set { m_accountUser = value;}
+			set { if (m_dirtyIndicator != null) m_dirtyIndicator.IsDirty = true; m_accountUser = value;}
 		}
 		
 		[NonSerialized]

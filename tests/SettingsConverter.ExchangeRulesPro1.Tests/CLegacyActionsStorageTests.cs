@@ -105,5 +105,29 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 				AssertEqual(reply, (CRuleActionAutoRespond)streamed.Actions[1]);
 			}
 		}
+
+		[Fact]
+		public void ClonesGivenNewIDsSaveBesideTheOriginalsInTheirOwnFolders()
+		{
+			using (var folder = new CSettingsFolder())
+			{
+				var disclaimer = new CRuleActionInsertDisclaimer();
+				disclaimer.HtmlTemplates.Top.TemplateText = "<p>Original</p>";
+				var reply = new CRuleActionAutoRespond();
+				reply.TemplateHtml.TemplateText = "<p>Original</p>";
+				var disclaimerCopy = CRuleDescContainerTests.SaveAndLoad(Path.Combine(folder.Root, "disclaimer.bin"), false, disclaimer);
+				disclaimerCopy.SetNewIDAfterClone(System.Guid.NewGuid().ToString());
+				disclaimerCopy.HtmlTemplates.Top.TemplateText = "<p>Copy</p>";
+				var replyCopy = CRuleDescContainerTests.SaveAndLoad(Path.Combine(folder.Root, "reply.bin"), false, reply);
+				replyCopy.SetNewIDAfterClone(System.Guid.NewGuid().ToString());
+				replyCopy.TemplateHtml.TemplateText = "<p>Copy</p>";
+
+				var loaded = CRuleDescContainerTests.SaveAndLoad(folder.RulesDatPath, true,
+					new CRuleDescContainer { CSettingsFolder.Rule("Sign", disclaimer, disclaimerCopy, reply, replyCopy) }).Single();
+
+				Assert.Equal(new[] { "<p>Original</p>", "<p>Copy</p>" }, loaded.Actions.OfType<CRuleActionInsertDisclaimer>().Select(action => action.HtmlTemplates.Top.TemplateText));
+				Assert.Equal(new[] { "<p>Original</p>", "<p>Copy</p>" }, loaded.Actions.OfType<CRuleActionAutoRespond>().Select(action => action.TemplateHtml.TemplateText));
+			}
+		}
 	}
 }

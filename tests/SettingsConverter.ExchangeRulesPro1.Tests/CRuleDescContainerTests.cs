@@ -64,5 +64,11 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 				Assert.Equal(copy.ID, streamed.Find(copy.ID).ID);
 			}
 		}
+
+		[Fact]
+		public void SettingsContainerHandsOutTheDirtyIndicatorItKeeps()
+		{
+			Assert.False(new CSettingsContainer().DirtyIndicator.IsDirty);
+		}
 	}
 }

@@ -523,6 +523,7 @@ namespace Legacy
 		public void SetNewIDAfterClone(string newID)
 		{
 			m_strID = newID;
+			m_strDataDirName = String.Format("Disclaimer-{0}", this.ID);
 		}
 		#endregion
 	}

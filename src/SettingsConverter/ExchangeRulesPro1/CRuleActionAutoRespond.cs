@@ -493,6 +493,7 @@ namespace Legacy
 		public void SetNewIDAfterClone(string newID)
 		{
 			m_strID = newID;
+			m_strDataDirName = string.Format("AutoResponder-{0}", ID);
 		}
 	}
 }
