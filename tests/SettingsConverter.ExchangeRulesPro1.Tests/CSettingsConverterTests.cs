@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -191,6 +192,30 @@ namespace SettingsConverter.ExchangeRulesPro1.Tests
 				Assert.Equal(new[] { "Compress: internal", "Block" }, result.EngineSettings.Rules.Select(rule => rule.Name));
 				Assert.Contains(trace, item => item.Name == "Attach" && item.State == EnumConversionResultState.Error && item.Message == "Not supported enum value");
 				Assert.Contains("Not supported enum value", log.Messages);
+			}
+		}
+
+		[Serializable]
+		class CUnknownSecurityDesc : SettingsServer.Lib.ISecurityDesc
+		{
+		}
+
+		[Fact]
+		public void AccessRightsThatFailAreTracedAndTheRestConverts()
+		{
+			var configuration = ServerSettings();
+			configuration.AllowedUsers.Add(new CUnknownSecurityDesc());
+			using (var folder = new CSettingsFolder())
+			{
+				folder.WritePhrases(Phrases());
+				folder.WriteServerSettings(configuration);
+				var trace = new CConversionTrace();
+				var log = new CListLog();
+				var result = new CSettingsConverterExchangeRulesPro1().Proceed(folder.WriteSettings(TwoRulesSettings()), trace, log);
+				AssertConverted(result, trace);
+				Assert.Null(result.SecuritySettings);
+				Assert.Contains(trace, item => item.Name == "Rules access rights settings" && item.State == EnumConversionResultState.Error);
+				Assert.Contains(log.Messages, message => message.StartsWith("Access rights converting error"));
 			}
 		}
 

@@ -81,11 +81,11 @@ namespace SettingsConverter.ExchangeRulesPro1
 				}
 				catch (Exception ex2)
 				{
-					cConversionResult.SecuritySettings = cSecuritySettingsConverterExchangeRulesPro.Proceed(settingsDatFilePat2, trace);
 					trace.Add(new CConversionTraceItem("Rules access rights settings", ex2.Message, EnumConversionResultState.Error));
 					log.LogException(ex2, "Access rights converting error");
 				}
 			}
+			DeleteUncompressedDirectory();
 			((IC2LogFile)log).LogInfoMessage("Finished ER Pro 1 conversion");
 			return cConversionResult;
 		}
@@ -116,6 +116,10 @@ namespace SettingsConverter.ExchangeRulesPro1
 			catch
 			{
 				return false;
+			}
+			finally
+			{
+				DeleteUncompressedDirectory();
 			}
 		}
 
@@ -151,8 +155,21 @@ namespace SettingsConverter.ExchangeRulesPro1
 				Directory.Delete(text, true);
 			}
 			Directory.CreateDirectory(text);
+			m_strUncompressedDirectory = text;
 			CZip.C2UncompressDirectory(text, strDatFilePath);
 			return Path.Combine(text, "Rules\\ExchangeRules.dat");
+		}
+
+		/// <summary>
+		/// The folder that the archive was last uncompressed to, deleted once its files are read.
+		/// </summary>
+		private string m_strUncompressedDirectory;
+
+		private void DeleteUncompressedDirectory()
+		{
+			if (m_strUncompressedDirectory != null && Directory.Exists(m_strUncompressedDirectory))
+				Directory.Delete(m_strUncompressedDirectory, true);
+			m_strUncompressedDirectory = null;
 		}
 	}
 }
