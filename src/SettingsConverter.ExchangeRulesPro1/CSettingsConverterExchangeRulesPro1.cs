@@ -15,15 +15,15 @@ namespace SettingsConverter.ExchangeRulesPro1
 {
 	public partial class CSettingsConverterExchangeRulesPro1 : CSettingsConverter
 	{
-		public CSettingsConverterExchangeRulesPro1() : base((IAssemblyResolver)new CAssemblyResolver())
+		public CSettingsConverterExchangeRulesPro1() : base(new CAssemblyResolver())
 		{
 		}
 
 		public override CConversionResult Proceed(string strDatFilePath, CConversionTrace trace, IC2LogFile2 log)
 		{
-			((IC2LogFile)log).LogInfoMessage("Proceeding ER Pro 1 conversion");
+			log.LogInfoMessage("Proceeding ER Pro 1 conversion");
 			strDatFilePath = GetUncompressedDataFilePath(strDatFilePath);
-			Legacy.CSettings cSettings = null;
+			Legacy.CSettings settingsLegacy = null;
 			using (FileStream fileStream = new FileStream(strDatFilePath, FileMode.Open, FileAccess.Read))
 			{
 				if (fileStream.Length == 0)
@@ -31,26 +31,25 @@ namespace SettingsConverter.ExchangeRulesPro1
 					return null;
 				}
 				CSerializationAdditionalData context = new CSerializationAdditionalData(strDatFilePath);
-				BinaryFormatter binaryFormatter = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, (object)context));
+				BinaryFormatter binaryFormatter = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, context));
 				binaryFormatter.AssemblyFormat = FormatterAssemblyStyle.Simple;
 				binaryFormatter.Binder = new CSerializationLegacyVersionBinder();
-				CSettingsVersion cSettingsVersion = binaryFormatter.Deserialize(fileStream) as CSettingsVersion;
-				context.Version = cSettingsVersion;
+				context.Version = binaryFormatter.Deserialize(fileStream) as CSettingsVersion;
 				binaryFormatter.Binder = new CSerializationLegacyBinder();
-				cSettings = (binaryFormatter.Deserialize(fileStream) as Legacy.CSettings);
+				settingsLegacy = binaryFormatter.Deserialize(fileStream) as Legacy.CSettings;
 			}
-			if (cSettings == null)
+			if (settingsLegacy == null)
 			{
 				return null;
 			}
-			CSettings cSettings2 = new CSettings();
-			foreach (CRuleDesc rule in cSettings.Rules)
+			CSettings settings = new CSettings();
+			foreach (CRuleDesc rule in settingsLegacy.Rules)
 			{
 				try
 				{
-					CConversionTraceItem cConversionTraceItem = new CConversionTraceItem(rule.Name, null, EnumConversionResultState.Success);
-					cSettings2.Rules.Add(ConvertRule(rule, cConversionTraceItem));
-					trace.Add(cConversionTraceItem);
+					CConversionTraceItem traceRule = new CConversionTraceItem(rule.Name, null, EnumConversionResultState.Success);
+					settings.Rules.Add(ConvertRule(rule, traceRule));
+					trace.Add(traceRule);
 				}
 				catch (Exception ex)
 				{
@@ -58,36 +57,34 @@ namespace SettingsConverter.ExchangeRulesPro1
 					log.LogException(ex);
 				}
 			}
-			AdvancedSettings advancedSettings = cSettings.AdvancedSettings.Convert();
-			SentItemsUpdaterSettings sentItemsUpdaterSettings = cSettings.SettingsSentItemsUpdate.Convert();
-			CConversionResult cConversionResult = new CConversionResult();
-			cConversionResult.EngineSettings = cSettings2;
-			cConversionResult.SentItemsUpdaterSettings = sentItemsUpdaterSettings;
-			cConversionResult.AdvancedSettings = advancedSettings;
-			string settingsDatFilePat = GetSettingsDatFilePat(strDatFilePath, "ExchangeRulesPhrases.dat");
-			CPhrasesConverterExchangeRulesPro1 cPhrasesConverterExchangeRulesPro = new CPhrasesConverterExchangeRulesPro1();
-			if (cPhrasesConverterExchangeRulesPro.CanConvert(settingsDatFilePat))
+			CConversionResult converted = new CConversionResult();
+			converted.EngineSettings = settings;
+			converted.AdvancedSettings = settingsLegacy.AdvancedSettings.Convert();
+			converted.SentItemsUpdaterSettings = settingsLegacy.SettingsSentItemsUpdate.Convert();
+			string phrasesDatFilePath = GetSettingsDatFilePath(strDatFilePath, "ExchangeRulesPhrases.dat");
+			CPhrasesConverterExchangeRulesPro1 phrasesConverter = new CPhrasesConverterExchangeRulesPro1();
+			if (phrasesConverter.CanConvert(phrasesDatFilePath))
 			{
-				cConversionResult.Phrases = cPhrasesConverterExchangeRulesPro.Proceed(settingsDatFilePat, trace, log);
+				converted.Phrases = phrasesConverter.Proceed(phrasesDatFilePath, trace, log);
 			}
-			string settingsDatFilePat2 = GetSettingsDatFilePat(strDatFilePath, "ExchangeRulesSettingsServer.dat");
-			CSecuritySettingsConverterExchangeRulesPro1 cSecuritySettingsConverterExchangeRulesPro = new CSecuritySettingsConverterExchangeRulesPro1();
-			if (cSecuritySettingsConverterExchangeRulesPro.CanConvert(settingsDatFilePat2))
+			string securityDatFilePath = GetSettingsDatFilePath(strDatFilePath, "ExchangeRulesSettingsServer.dat");
+			CSecuritySettingsConverterExchangeRulesPro1 securityConverter = new CSecuritySettingsConverterExchangeRulesPro1();
+			if (securityConverter.CanConvert(securityDatFilePath))
 			{
 				try
 				{
-					cConversionResult.SecuritySettings = cSecuritySettingsConverterExchangeRulesPro.Proceed(settingsDatFilePat2, trace);
+					converted.SecuritySettings = securityConverter.Proceed(securityDatFilePath, trace);
 					trace.Add(new CConversionTraceItem("Rules access rights settings", null, EnumConversionResultState.Success));
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					trace.Add(new CConversionTraceItem("Rules access rights settings", ex2.Message, EnumConversionResultState.Error));
-					log.LogException(ex2, "Access rights converting error");
+					trace.Add(new CConversionTraceItem("Rules access rights settings", ex.Message, EnumConversionResultState.Error));
+					log.LogException(ex, "Access rights converting error");
 				}
 			}
 			DeleteUncompressedDirectory();
-			((IC2LogFile)log).LogInfoMessage("Finished ER Pro 1 conversion");
-			return cConversionResult;
+			log.LogInfoMessage("Finished ER Pro 1 conversion");
+			return converted;
 		}
 
 		public override bool CanConvert(string strDatFilePath)
@@ -102,11 +99,11 @@ namespace SettingsConverter.ExchangeRulesPro1
 				using (FileStream fileStream = new FileStream(strDatFilePath, FileMode.Open, FileAccess.Read))
 				{
 					CSerializationAdditionalData context = new CSerializationAdditionalData(strDatFilePath);
-					BinaryFormatter binaryFormatter = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, (object)context));
+					BinaryFormatter binaryFormatter = new BinaryFormatter(null, new StreamingContext(StreamingContextStates.File, context));
 					binaryFormatter.AssemblyFormat = FormatterAssemblyStyle.Simple;
 					binaryFormatter.Binder = new CSerializationLegacyVersionBinder();
-					CSettingsVersion cSettingsVersion = binaryFormatter.Deserialize(fileStream) as CSettingsVersion;
-					if (cSettingsVersion.VersionNumber < 2 || cSettingsVersion.VersionNumber > 3)
+					CSettingsVersion version = binaryFormatter.Deserialize(fileStream) as CSettingsVersion;
+					if (version.VersionNumber < 2 || version.VersionNumber > 3)
 					{
 						return false;
 					}
@@ -123,7 +120,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			}
 		}
 
-		public static string GetSettingsDatFilePat(string strRulesDatFilePath, string strFileName)
+		public static string GetSettingsDatFilePath(string strRulesDatFilePath, string strFileName)
 		{
 			string directoryName = Path.GetDirectoryName(strRulesDatFilePath);
 			if (!Directory.Exists(directoryName))
@@ -135,12 +132,12 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				return null;
 			}
-			string text = Path.Combine(parent.FullName, strFileName);
-			if (!File.Exists(text))
+			string strFilePath = Path.Combine(parent.FullName, strFileName);
+			if (!File.Exists(strFilePath))
 			{
 				return null;
 			}
-			return text;
+			return strFilePath;
 		}
 
 		private string GetUncompressedDataFilePath(string strDatFilePath)
@@ -149,15 +146,15 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				return strDatFilePath;
 			}
-			string text = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			if (Directory.Exists(text))
+			string strDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			if (Directory.Exists(strDirectory))
 			{
-				Directory.Delete(text, true);
+				Directory.Delete(strDirectory, true);
 			}
-			Directory.CreateDirectory(text);
-			m_strUncompressedDirectory = text;
-			CZip.C2UncompressDirectory(text, strDatFilePath);
-			return Path.Combine(text, "Rules\\ExchangeRules.dat");
+			Directory.CreateDirectory(strDirectory);
+			m_strUncompressedDirectory = strDirectory;
+			CZip.C2UncompressDirectory(strDirectory, strDatFilePath);
+			return Path.Combine(strDirectory, "Rules\\ExchangeRules.dat");
 		}
 
 		/// <summary>
