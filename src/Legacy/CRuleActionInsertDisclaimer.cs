@@ -170,8 +170,8 @@ namespace Legacy
 		{
 			long nVersion = info.GetInt32("version");
 
-			this.m_strID = (string) info.GetString("ID");
-			m_strDataDirName = (string) info.GetString("DataDirName");
+			this.m_strID = info.GetString("ID");
+			m_strDataDirName = info.GetString("DataDirName");
 
 			this.Options =
 				info.GetValue("Options", typeof (CDisclaimerOptionsSet)) as CDisclaimerOptionsSet;
@@ -211,9 +211,9 @@ namespace Legacy
 		{
 			long nVersion = info.GetInt32("version");
 
-			this.m_strID = (string) info.GetString("ID");
+			this.m_strID = info.GetString("ID");
 
-			m_strDataDirName = (string) info.GetString("DataDirName");
+			m_strDataDirName = info.GetString("DataDirName");
 
 			this.Options =
 				info.GetValue("Options", typeof (CDisclaimerOptionsSet)) as CDisclaimerOptionsSet;
@@ -332,29 +332,29 @@ namespace Legacy
 
 		void SerializeToBinaryData(SerializationInfo info)
 		{
-			info.AddValue("version", (int) 2);
-			info.AddValue("ID", (string) m_strID);
-			info.AddValue("DataDirName", (string) m_strDataDirName);
-			info.AddValue("DataDirPath", (string) m_strDataDirPath);
+			info.AddValue("version", 2);
+			info.AddValue("ID", m_strID);
+			info.AddValue("DataDirName", m_strDataDirName);
+			info.AddValue("DataDirPath", m_strDataDirPath);
 
-			info.AddValue("Options", (CDisclaimerOptionsSet) this.Options);
+			info.AddValue("Options", this.Options);
 
-			info.AddValue("HtmlTemplates", (CDisclaimerTemplatesHtml) m_htmlTemplates);
-			info.AddValue("TextTemplates", (CDisclaimerTemplatesPureText) m_textTemplates);
-			info.AddValue("RTFTemplates", (CDisclaimerTemplatesRTF) m_rtfTemplates);
+			info.AddValue("HtmlTemplates", m_htmlTemplates);
+			info.AddValue("TextTemplates", m_textTemplates);
+			info.AddValue("RTFTemplates", m_rtfTemplates);
 
-			info.AddValue("HtmlTemplatePathTop", (string) m_htmlTemplates.Top.TemplateFilePath);
-			info.AddValue("HtmlTemplatePathBottom", (string) m_htmlTemplates.Bottom.TemplateFilePath);
-			info.AddValue("HtmlTemplatePathLeft", (string) m_htmlTemplates.Left.TemplateFilePath);
-			info.AddValue("HtmlTemplatePathRight", (string) m_htmlTemplates.Right.TemplateFilePath);
+			info.AddValue("HtmlTemplatePathTop", m_htmlTemplates.Top.TemplateFilePath);
+			info.AddValue("HtmlTemplatePathBottom", m_htmlTemplates.Bottom.TemplateFilePath);
+			info.AddValue("HtmlTemplatePathLeft", m_htmlTemplates.Left.TemplateFilePath);
+			info.AddValue("HtmlTemplatePathRight", m_htmlTemplates.Right.TemplateFilePath);
 		}
 		void SerializeToDisk(SerializationInfo info, CSerializationAdditionalData serializationData)
 		{
-			info.AddValue("version", (int) 2);
-			info.AddValue("ID", (string) m_strID);
+			info.AddValue("version", 2);
+			info.AddValue("ID", m_strID);
 
-			info.AddValue("DataDirName", (string) m_strDataDirName);
-			info.AddValue("Options", (CDisclaimerOptionsSet) this.Options);
+			info.AddValue("DataDirName", m_strDataDirName);
+			info.AddValue("Options", this.Options);
 
 
 			//
@@ -392,7 +392,7 @@ namespace Legacy
 			//			save HTML template - Top	//			
 			//
 			{
-				info.AddValue("HtmlTemplateTopVisible", (bool) m_htmlTemplates.Top.Visible);
+				info.AddValue("HtmlTemplateTopVisible", m_htmlTemplates.Top.Visible);
 				strTemplateFileName = System.IO.Path.Combine(m_strDataDirPath, "template_top.html");
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(strTemplateFileName))
@@ -408,7 +408,7 @@ namespace Legacy
 			//			save HTML template - Bottom	//			
 			//
 			{
-				info.AddValue("HtmlTemplateBottomVisible", (bool) m_htmlTemplates.Bottom.Visible);
+				info.AddValue("HtmlTemplateBottomVisible", m_htmlTemplates.Bottom.Visible);
 				strTemplateFileName = System.IO.Path.Combine(m_strDataDirPath, "template_bottom.html");
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(strTemplateFileName))
@@ -424,7 +424,7 @@ namespace Legacy
 			//			save HTML template - Left	//			
 			//
 			{
-				info.AddValue("HtmlTemplateLeftVisible", (bool) m_htmlTemplates.Left.Visible);
+				info.AddValue("HtmlTemplateLeftVisible", m_htmlTemplates.Left.Visible);
 				strTemplateFileName = System.IO.Path.Combine(m_strDataDirPath, "template_left.html");
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(strTemplateFileName))
@@ -440,7 +440,7 @@ namespace Legacy
 			//			save HTML template - Right	//			
 			//
 			{
-				info.AddValue("HtmlTemplateRightVisible", (bool) m_htmlTemplates.Right.Visible);
+				info.AddValue("HtmlTemplateRightVisible", m_htmlTemplates.Right.Visible);
 				strTemplateFileName = System.IO.Path.Combine(m_strDataDirPath, "template_right.html");
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(strTemplateFileName))
@@ -457,7 +457,7 @@ namespace Legacy
 			//			save RTF template - Top	//			
 			//
 			{
-				info.AddValue("RTFTemplateTopVisible", (bool) m_rtfTemplates.Top.Visible);
+				info.AddValue("RTFTemplateTopVisible", m_rtfTemplates.Top.Visible);
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.Path.Combine(m_strDataDirPath, "template_top.rtf")))
 				{
@@ -469,7 +469,7 @@ namespace Legacy
 			//			save RTF template - Bottom	//			
 			//
 			{
-				info.AddValue("RTFTemplateBottomVisible", (bool) m_rtfTemplates.Bottom.Visible);
+				info.AddValue("RTFTemplateBottomVisible", m_rtfTemplates.Bottom.Visible);
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.Path.Combine(m_strDataDirPath, "template_bottom.rtf")))
 				{
@@ -482,7 +482,7 @@ namespace Legacy
 			//			save TXT template - Top	//			
 			//
 			{
-				info.AddValue("TXTTemplateTopVisible", (bool) m_textTemplates.Top.Visible);
+				info.AddValue("TXTTemplateTopVisible", m_textTemplates.Top.Visible);
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.Path.Combine(m_strDataDirPath, "template_top.txt")))
 				{
@@ -494,7 +494,7 @@ namespace Legacy
 			//			save TXT template - Bottom	//			
 			//
 			{
-				info.AddValue("TXTTemplateBottomVisible", (bool) m_textTemplates.Bottom.Visible);
+				info.AddValue("TXTTemplateBottomVisible", m_textTemplates.Bottom.Visible);
 
 				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.Path.Combine(m_strDataDirPath, "template_bottom.txt")))
 				{
