@@ -96,14 +96,14 @@ namespace Legacy
 		/// Extracts html body:
 		/// prefix<body>html</body>suffix
 		/// </summary>
-		/// <param name="strTopReminder">prefix output param</param>
-		/// <param name="strBottomReminder"></param>
+		/// <param name="strTopRemainder">prefix output param</param>
+		/// <param name="strBottomRemainder"></param>
 		/// <param name="strHtml">
 		/// </param>
 		/// <returns>
 		/// html
 		/// </returns>
-		public static string ExtractHtmlBody(string strHtml, out string strTopReminder, out string strBottomReminder)
+		public static string ExtractHtmlBody(string strHtml, out string strTopRemainder, out string strBottomRemainder)
 		{
 			Group openingTag = FindHtmlTag("body", strHtml);
 			Group closingTag = FindHtmlTag("/body", strHtml);
@@ -126,14 +126,14 @@ namespace Legacy
 			{
 				//Body tags could not be found or they are incorrect. Use original code to 'break' format
 
-				strTopReminder = "";
-				strBottomReminder = "";
+				strTopRemainder = "";
+				strBottomRemainder = "";
 
 				return strHtml;
 			}
 
-			strTopReminder = strHtml.Substring(0, iBodyStart);
-			strBottomReminder = strHtml.Substring(iBodyEnd);
+			strTopRemainder = strHtml.Substring(0, iBodyStart);
+			strBottomRemainder = strHtml.Substring(iBodyEnd);
 
 			return strHtml.Substring(iBodyStart, iBodyEnd - iBodyStart);
 		}

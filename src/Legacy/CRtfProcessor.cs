@@ -76,22 +76,22 @@ namespace Legacy
 			return m_nativeProcessor.GetRTF();
 		}
 
-		public void Remove(int index, int lenght, bool trim)
+		public void Remove(int index, int length, bool trim)
 		{
 			if (m_nativeProcessor == null) return;
-			m_nativeProcessor.RemoveText(index, lenght, trim);
+			m_nativeProcessor.RemoveText(index, length, trim);
 		}
 
-		public void Replace(int index, int lenght, string strText)
+		public void Replace(int index, int length, string strText)
 		{
 			if (m_nativeProcessor == null) return;
-			m_nativeProcessor.ReplaceWithText(index, lenght, strText);
+			m_nativeProcessor.ReplaceWithText(index, length, strText);
 		}
 
-		public void ReplaceWithAsteriks(int index, int lenght)
+		public void ReplaceWithAsteriks(int index, int length)
 		{
 			if (m_nativeProcessor == null) return;
-			m_nativeProcessor.ReplaceWithAsteriks(index, lenght);
+			m_nativeProcessor.ReplaceWithAsteriks(index, length);
 		}
 
 		public void ReplacePlaceHolders()
@@ -227,9 +227,9 @@ namespace Legacy
 		}
 
 
-		private Common.IPlaceholderDesc DeserializePlaceholder(CRtfPlaceholderEx serializdePlaceholder)
+		private Common.IPlaceholderDesc DeserializePlaceholder(CRtfPlaceholderEx serializedPlaceholder)
 		{
-			byte[] data = Convert.FromBase64String(this.EncodeHexStringToBase64(serializdePlaceholder.GetSerializedData()));
+			byte[] data = Convert.FromBase64String(this.EncodeHexStringToBase64(serializedPlaceholder.GetSerializedData()));
 			using (Stream serStream = new MemoryStream(data))
 			{
 				if (serStream.Length == 0) return null;

@@ -246,24 +246,24 @@ namespace SettingsConverter.ExchangeRulesPro1
 
 			if (userFilter is CUserFilterAdGroup)
 			{
-				CUserFilterAdGroup smtp = (CUserFilterAdGroup)userFilter;
+				CUserFilterAdGroup adGroup = (CUserFilterAdGroup)userFilter;
 				FilterUserIsMemberOfGroup serverFilter = new FilterUserIsMemberOfGroup();
-				serverFilter.DistinguishedName = new CDistinguishedName(smtp.GroupDistinguishedName.Value());
+				serverFilter.DistinguishedName = new CDistinguishedName(adGroup.GroupDistinguishedName.Value());
 				serverFilter.PersonType = personType;
 				return serverFilter;
 			}
 
 			if (userFilter is CUserFilterAdProperty)
 			{
-				CUserFilterAdProperty smtp = (CUserFilterAdProperty)userFilter;
+				CUserFilterAdProperty adProperty = (CUserFilterAdProperty)userFilter;
 				FilterCollection serverFilter = new FilterCollection();
-				foreach (ADPropertyCompareCriterion item in smtp.Criteria.Convert())
+				foreach (ADPropertyCompareCriterion item in adProperty.Criteria.Convert())
 				{
 					var innerServerFilter = new FilterUserAdProperty();
 					innerServerFilter.PersonType = personType;
 					innerServerFilter.Criterion = item;
 
-					if (smtp.Criteria.AndCondition)
+					if (adProperty.Criteria.AndCondition)
 					{
 						serverFilter.Add(innerServerFilter);
 					}
@@ -277,27 +277,27 @@ namespace SettingsConverter.ExchangeRulesPro1
 
 			if (userFilter is CUserFilterAdUser)
 			{
-				CUserFilterAdUser smtp = (CUserFilterAdUser)userFilter;
+				CUserFilterAdUser adUser = (CUserFilterAdUser)userFilter;
 				FilterUserIsAdUser serverFilter = new FilterUserIsAdUser();
-				serverFilter.DistinguishedName = new CDistinguishedName(smtp.DistinguishedName.Value());
+				serverFilter.DistinguishedName = new CDistinguishedName(adUser.DistinguishedName.Value());
 				serverFilter.PersonType = personType;
 				return serverFilter;
 			}
 
 			if (userFilter is CUserFilterOrganizationalUnit)
 			{
-				CUserFilterOrganizationalUnit smtp = (CUserFilterOrganizationalUnit)userFilter;
+				CUserFilterOrganizationalUnit organizationalUnit = (CUserFilterOrganizationalUnit)userFilter;
 				FilterUserOrganizationalUnit serverFilter = new FilterUserOrganizationalUnit();
-				serverFilter.DistinguishedName = new CDistinguishedName(smtp.DistinguishedName.Value());
+				serverFilter.DistinguishedName = new CDistinguishedName(organizationalUnit.DistinguishedName.Value());
 				serverFilter.PersonType = personType;
 				return serverFilter;
 			}
 
 			if (userFilter is CUserFilterInternalUser)
 			{
-				FilterUserInternal smtpFilter = new FilterUserInternal();
-				smtpFilter.PersonType = personType;
-				return smtpFilter;
+				FilterUserInternal serverFilter = new FilterUserInternal();
+				serverFilter.PersonType = personType;
+				return serverFilter;
 			}
 
 			if (userFilter is CUserFilterExternalUser)

@@ -54,13 +54,13 @@ using LegacyAutoRespondSettings = Legacy.CRuleActionAutoRespond;
 using LegacyEnumC2LogFileLevel = Legacy.EnumC2LogFileLevel;
 using LegacyEnumOriginalMessageAction = Legacy.EnumOriginalMessageAction;
 using LegacyEnumSiuUsersScope = Legacy.EnumSiuUsersScope;
-using LegacySetSentItemsUpdaterSettings = Legacy.CSettingsSentItemsUpdater;
+using LegacySentItemsUpdaterSettings = Legacy.CSettingsSentItemsUpdater;
 using PlaceholderCounter = ER.Shared.Placeholders.PlaceholderCounter;
 using PlaceholderMessageAttachmentsFilenames = ER.Shared.Placeholders.PlaceholderMessageAttachmentsFilenames;
 using PlaceholderRotatingImage = ER.Shared.Placeholders.PlaceholderRotatingImage;
 using PlaceholderRotatingText = ER.Shared.Placeholders.PlaceholderRotatingText;
 using RemoveAttachments = Settings.Actions.RemoveAttachments;
-using RemoveContentVersion29 = Legacy.Version29.SentItemsUpdate;
+using SentItemsUpdateVersion29 = Legacy.Version29.SentItemsUpdate;
 using RewriteAddresses2 = Settings.Actions.RewriteAddresses2;
 using RewriteMapped = Settings.Actions.RewriteMapped;
 using SecurityDescList = Legacy.Version26.Security.SecurityDescList;
@@ -805,14 +805,14 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
             };
         }
 
-        public static RemoveContentVersion29.SentItemsUpdaterSettings Convert(this LegacySetSentItemsUpdaterSettings old)
+        public static SentItemsUpdateVersion29.SentItemsUpdaterSettings Convert(this LegacySentItemsUpdaterSettings old)
         {
             if (old == null)
             {
                 return null;
             }
 
-            var ret = new RemoveContentVersion29.SentItemsUpdaterSettings
+            var ret = new SentItemsUpdateVersion29.SentItemsUpdaterSettings
             {
                 ServiceActive = false,
                 FilterUsers = old.Filters.Convert(),
@@ -841,18 +841,18 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
             return ret.ToArray();
         }
 
-        public static RemoveContentVersion29.EnumSiuUsersScope Convert(this LegacyEnumSiuUsersScope old)
+        public static SentItemsUpdateVersion29.EnumSiuUsersScope Convert(this LegacyEnumSiuUsersScope old)
         {
             switch (old)
             {
                 case LegacyEnumSiuUsersScope.UpdateExceptUsers:
-                    return RemoveContentVersion29.EnumSiuUsersScope.ExceptSelected;
+                    return SentItemsUpdateVersion29.EnumSiuUsersScope.ExceptSelected;
 
                 case LegacyEnumSiuUsersScope.UpdateForAll:
-                    return RemoveContentVersion29.EnumSiuUsersScope.All;
+                    return SentItemsUpdateVersion29.EnumSiuUsersScope.All;
 
                 case LegacyEnumSiuUsersScope.UpdateForScopeUsers:
-                    return RemoveContentVersion29.EnumSiuUsersScope.Selected;
+                    return SentItemsUpdateVersion29.EnumSiuUsersScope.Selected;
 
                 default:
                     throw new ArgumentException("Not supported enum value");
