@@ -64,8 +64,7 @@ namespace Legacy
 				CDescription descriptionRet = new CDescription();
 				descriptionRet.Add(new CDescriptionPartText("Auto respond with"));
 				descriptionRet.Add(new CDescriptionPartLink("defined", this));
-				IDescriptionPart descriptionPart = new CDescriptionPartText("message");
-				descriptionRet.Add(descriptionPart);
+				descriptionRet.Add(new CDescriptionPartText("message"));
 
 				return descriptionRet;
 			}

@@ -173,8 +173,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				if (!isFirstFilter)
 				{
-					FilterOr orFilter = new FilterOr();
-					innerResult.Add(orFilter);
+					innerResult.Add(new FilterOr());
 				}
 				Filter userFilter = this.CreateScopeFilter(EnumPersonType.Sender, filter);
 				if (userFilter != null)
@@ -206,8 +205,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				if (!isFirstFilter)
 				{
-					FilterOr orFilter = new FilterOr();
-					innerResult.Add(orFilter);
+					innerResult.Add(new FilterOr());
 				}
 				Filter userFilter = this.CreateScopeFilter(EnumPersonType.Recipient, filter);
 				if (userFilter != null)

@@ -21,7 +21,6 @@ namespace SettingsConverter.ExchangeRulesPro1
 				var resultFilter = m_filterFactory.Proceed( condDesc );
 				if( resultFilter == null || resultFilter.Count() == 0 )
 					continue;
-				var lastFilter = resultFilter.Last();
 
 				foreach( var filt in resultFilter )
 				{

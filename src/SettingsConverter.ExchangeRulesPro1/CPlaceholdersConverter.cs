@@ -66,175 +66,145 @@ namespace SettingsConverter.ExchangeRulesPro1
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderUniqueNumber placeholder)
         {
-            var placeholderUniqueNumber = new PlaceholderUniqueNumber
+            m_result = new PlaceholderUniqueNumber
             {
                 Formatting = placeholder.Formatting
                     .Convert()
             };
-
-            m_result = placeholderUniqueNumber;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderSendingServerName placeholder)
         {
-            var placeholderSendingServerName = new PlaceholderSendingServerName
+            m_result = new PlaceholderSendingServerName
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderSendingServerName;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderSenderWebPageAsLink placeholder)
         {
-            var placeholderSenderWebPageAsLink = new PlaceholderSenderWebPageAsLink
+            m_result = new PlaceholderSenderWebPageAsLink
             {
                 Formatting =
                     placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderSenderWebPageAsLink;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderSenderEmailAsLink placeholder)
         {
-            var placeholderSenderEmailAsLink = new PlaceholderSenderEmailAsLink
+            m_result = new PlaceholderSenderEmailAsLink
             {
                 Formatting = placeholder.Formatting
                     .Convert()
             };
-
-            m_result = placeholderSenderEmailAsLink;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRtOpenTag placeholder)
         {
-            var placeholderRtOpenTag = new PlaceholderRtOpenTag();
-            m_result = placeholderRtOpenTag;
+            m_result = new PlaceholderRtOpenTag();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRtCloseTag placeholder)
         {
-            var placeholderRtCloseTag = new PlaceholderRtCloseTag();
-            m_result = placeholderRtCloseTag;
+            m_result = new PlaceholderRtCloseTag();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRotatingImage placeholder)
         {
-            var placeholderRotatingImage = new PlaceholderRotatingImage
+            m_result = new PlaceholderRotatingImage
             {
                 FileMask = placeholder.FileMask,
                 FolderPath = placeholder.FolderPath,
                 SearchInSubfolders = placeholder.SearchInSubfolders,
                 WorkingMode = placeholder.WorkingMode.Convert()
             };
-
-            m_result = placeholderRotatingImage;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRecipientShort placeholder)
         {
-            var placeholderRecipientShort = new PlaceholderRecipientShort
+            m_result = new PlaceholderRecipientShort
             {
                 Formatting = placeholder.Formatting
                     .Convert()
             };
-
-            m_result = placeholderRecipientShort;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderOriginalRecipient placeholder)
         {
-            var placeholderOriginalRecipient = new PlaceholderOriginalRecipient();
-            m_result = placeholderOriginalRecipient;
+            m_result = new PlaceholderOriginalRecipient();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderMessageTime placeholder)
         {
-            var placeholderMessageTime = new PlaceholderMessageTime
+            m_result = new PlaceholderMessageTime
             {
                 Format = placeholder.Format
             };
-
-            m_result = placeholderMessageTime;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderMessageSubject placeholder)
         {
-            var placeholderMessageSubject = new PlaceholderMessageSubject
+            m_result = new PlaceholderMessageSubject
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderMessageSubject;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderMessageID placeholder)
         {
-            var placeholderMessageId = new PlaceholderMessageID
+            m_result = new PlaceholderMessageID
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-            m_result = placeholderMessageId;
         }
 
         private void Proceed(
             global::ER.Shared.Placeholders.CPlaceholderMessageAttachmentsFilenamesAsLinks placeholder)
         {
-            var placeholderMessageAttachmentsFilenamesAsLinks = new PlaceholderMessageAttachmentsFilenamesAsLinks
+            m_result = new PlaceholderMessageAttachmentsFilenamesAsLinks
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderMessageAttachmentsFilenamesAsLinks;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderSenderPhoto placeholder)
         {
-            var placeholderSenderPhoto = new PlaceholderSenderPhoto();
-            m_result = placeholderSenderPhoto;
+            m_result = new PlaceholderSenderPhoto();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderMessageAttachmentsFilenames placeholder)
         {
-            var placeholderMessageAttachmentsFilenames = new PlaceholderMessageAttachmentsFilenames
+            m_result = new PlaceholderMessageAttachmentsFilenames
             {
                 Formatting = placeholder.Formatting.Convert(),
                 Mode = placeholder.Mode.Convert()
             };
-
-            m_result = placeholderMessageAttachmentsFilenames;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderMessageAttachmentFilename placeholder)
         {
-            var placeholderMessageAttachmentFilename = new PlaceholderMessageAttachmentFilename();
-            m_result = placeholderMessageAttachmentFilename;
+            m_result = new PlaceholderMessageAttachmentFilename();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderDateTime placeholder)
         {
-            var placeholderDateTime = new PlaceholderDateTime
+            m_result = new PlaceholderDateTime
             {
                 Format = placeholder.Format
             };
-
-            m_result = placeholderDateTime;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderCounter placeholder)
         {
-            var placeholderCounter = new PlaceholderCounter
+            m_result = new PlaceholderCounter
             {
                 ResetMode = placeholder.ResetMode.Convert()
             };
-
-            m_result = placeholderCounter;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRotatingText placeholder)
         {
-            var placeholderRotatingText = new PlaceholderRotatingText
+            m_result = new PlaceholderRotatingText
             {
                 FileMask = placeholder.FileMask,
                 FolderPath = placeholder.FolderPath,
@@ -242,43 +212,35 @@ namespace SettingsConverter.ExchangeRulesPro1
                 SearchInSubfolders = placeholder.SearchInSubfolders,
                 WorkingMode = placeholder.WorkingMode.Convert()
             };
-
-            m_result = placeholderRotatingText;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderRecipientAddress placeholder)
         {
-            var placeholderRecipientAddress = new PlaceholderRecipientAddress
+            m_result = new PlaceholderRecipientAddress
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderRecipientAddress;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderOriginalSubject placeholder)
         {
-            var placeholderOriginalSubject = new PlaceholderOriginalSubject
+            m_result = new PlaceholderOriginalSubject
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-
-            m_result = placeholderOriginalSubject;
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderOriginalSender placeholder)
         {
-            var placeholderOriginalSender = new PlaceholderOriginalSender();
-            m_result = placeholderOriginalSender;
+            m_result = new PlaceholderOriginalSender();
         }
 
         private void Proceed(global::ER.Shared.Placeholders.CPlaceholderSenderProperty placeholder)
         {
-            var placeholderSenderProperty = new PlaceholderSenderProperty(placeholder.DisplayName)
+            m_result = new PlaceholderSenderProperty(placeholder.DisplayName)
             {
                 Formatting = placeholder.Formatting.Convert()
             };
-            m_result = placeholderSenderProperty;
         }
 
         #endregion

@@ -181,12 +181,11 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
 
         public static KeywordDesc Convert(this CKeywordDesc old)
         {
-            KeywordDesc keywordDesc = new KeywordDesc
+            return new KeywordDesc
             {
                 Keyword = old.Keyword,
                 SearchLocation = old.SearchLocation.Convert()
             };
-            return keywordDesc;
         }
 
         public static EnumTextSearchLocation Convert(this ER.Shared.Settings.Phrases.EnumTextSearchLocation old)
@@ -546,14 +545,12 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
             {
                 return null;
             }
-            var attachmentsSizeDesc = new AttachmentsSizeDesc
+            return new AttachmentsSizeDesc
             {
                 From = new AttachmentsSizeDesc.SizeDesc((decimal)old.SizeAtLeast) { Enabled = old.SizeAtLeastEnable, Unit = old.SizeAtLeastPrefix.Convert() },
                 To = new AttachmentsSizeDesc.SizeDesc((decimal)old.SizeAtMost) { Enabled = old.SizeAtMostEnable, Unit = old.SizeAtMostPrefix.Convert() },
                 WhatToCheck = old.WhatToCheck.Convert()
             };
-
-            return attachmentsSizeDesc;
         }
 
         public static AttachmentsSizeDesc.EnumWhatToCheck Convert(this RemoveAttachments.CAttachmentsSizeDesc.EnumWhatToCheck old)
@@ -720,14 +717,12 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
                 return null;
             }
 
-            var ret = new ADPropertyCompareCriterion
+            return new ADPropertyCompareCriterion
             {
                 ComparsionType = old.ComparsionType.Convert(),
                 PropertyName = old.PropertyName.Convert(),
                 PropertyValue = old.PropertyValue.Convert()
             };
-
-            return ret;
         }
 
         public static EnumComparsionType Convert(this AD.EnumComparsionType old)
@@ -752,9 +747,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
                 return null;
             }
 
-            var ret = new ADPropertyName(old.LdapName, old.DisplayName);
-
-            return ret;
+            return new ADPropertyName(old.LdapName, old.DisplayName);
         }
 
         public static FilterAttachments.EnumAttachmentFilter Convert(this Settings.Conditions.CRuleConditionAttachments.EnumAttachmentFilter old)
@@ -812,7 +805,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
                 return null;
             }
 
-            var ret = new SentItemsUpdateVersion29.SentItemsUpdaterSettings
+            return new SentItemsUpdateVersion29.SentItemsUpdaterSettings
             {
                 ServiceActive = false,
                 FilterUsers = old.Filters.Convert(),
@@ -820,8 +813,6 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
                 CreateAllCopies = old.SaveAllCopiesOfMessage,
                 UsersScope = old.Scope.Convert()
             };
-
-            return ret;
         }
 
         public static string[] Convert(this List<AD.ADDistinguishedName> old)
@@ -866,9 +857,7 @@ namespace SettingsConverter.ExchangeRulesPro1.Extensions
                 return null;
             }
 
-            var ret = new CDistinguishedName(old.Value());
-
-            return ret;
+            return new CDistinguishedName(old.Value());
         }
 
         public static C2Common.LogFile.EnumC2LogFileLevel Convert(this LegacyEnumC2LogFileLevel old)
