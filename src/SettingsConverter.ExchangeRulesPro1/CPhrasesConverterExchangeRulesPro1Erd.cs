@@ -41,7 +41,7 @@ namespace SettingsConverter.ExchangeRulesPro1
                     formatter.Binder = new global::Common.CSerializationLegacyVersionBinder();
 
                     string strSignature = formatter.Deserialize(strm) as string;
-                    if (strSignature != "{A833E87E-6258-4b50-9581-B95CD5C8C6FA}")
+                    if (strSignature != CSettingsConverterExchangeRulesPro1Erd.SettingsERDSignature)
                         return null;
 
                     formatter.Deserialize(strm);
@@ -97,7 +97,7 @@ namespace SettingsConverter.ExchangeRulesPro1
                     formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
 
                     string strSignature = formatter.Deserialize(strm) as string;
-                    if (strSignature != "{A833E87E-6258-4b50-9581-B95CD5C8C6FA}")
+                    if (strSignature != CSettingsConverterExchangeRulesPro1Erd.SettingsERDSignature)
                         return false;
                 }
 
