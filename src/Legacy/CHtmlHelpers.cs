@@ -179,7 +179,7 @@ namespace Legacy
 				}
 				else
 				{
-					int iCharValue = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : (int)chCurrChar;
+					int iCharValue = char.IsSurrogatePair(strHtml, i) ? char.ConvertToUtf32(strHtml, i++) : chCurrChar;
 
 					if (bHexHtmlEntities)
 					{

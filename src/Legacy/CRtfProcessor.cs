@@ -104,8 +104,8 @@ namespace Legacy
 			var arrayOfSerializedPlaceholders = m_nativeProcessor.GetPlaceholders();
 			foreach (var serializedPlaceholder in arrayOfSerializedPlaceholders)
 			{
-				var des = this.DeserializePlaceholder(serializedPlaceholder);
-				calculator.Proceed(des);
+				var placeholder = this.DeserializePlaceholder(serializedPlaceholder);
+				calculator.Proceed(placeholder);
 				var value = calculator.Result;
 				if (value is CPlaceholderValueString)
 				{
@@ -126,8 +126,8 @@ namespace Legacy
 							}
 						case EnumMailFormat.HtmlText:
 							{
-								if (des is CPlaceholderSenderEmailAsLink ||
-									des is CPlaceholderSenderWebPageAsLink)
+								if (placeholder is CPlaceholderSenderEmailAsLink ||
+									placeholder is CPlaceholderSenderWebPageAsLink)
 								{
 									string strSenderEmailAsLink = string.Empty;
 									string strSenderEmail = string.Empty;

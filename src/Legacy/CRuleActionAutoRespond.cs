@@ -252,14 +252,14 @@ namespace Legacy
 				{
 					Directory.CreateDirectory(m_strDataDirPath);
 				}
-				catch(Exception eXc)
+				catch(Exception ex)
 				{
-					throw new Exception(string.Format("Failed to create directory '{0}'", m_strDataDirPath), eXc);
+					throw new Exception(string.Format("Failed to create directory '{0}'", m_strDataDirPath), ex);
 				}
 			}
 
 
-			//Create image forlder and links harvest object
+			//Create image folder and links harvest object
 			var imageFolderPath = Path.Combine(m_strDataDirPath, CDisclaimerTemplateHtmlImagesHarvester.ImagesFolderName);
 			if (!Directory.Exists(imageFolderPath))//create folder if not exists
 			{
