@@ -101,8 +101,7 @@ namespace Legacy
 			List<CRtfPlaceholderRange> openRtRange = new List<CRtfPlaceholderRange>();
 			List<CRtfPlaceholderRange> closedRtRange = new List<CRtfPlaceholderRange>();
 			//Scan for placeholders
-			var arrayOfSerializedPlaceholders = m_nativeProcessor.GetPlaceholders();
-			foreach (var serializedPlaceholder in arrayOfSerializedPlaceholders)
+			foreach (var serializedPlaceholder in m_nativeProcessor.GetPlaceholders())
 			{
 				var placeholder = this.DeserializePlaceholder(serializedPlaceholder);
 				calculator.Proceed(placeholder);
@@ -129,12 +128,12 @@ namespace Legacy
 								if (placeholder is CPlaceholderSenderEmailAsLink ||
 									placeholder is CPlaceholderSenderWebPageAsLink)
 								{
-									string strSenderEmailAsLink = string.Empty;
-									string strSenderEmail = string.Empty;
+									string strLinkText = string.Empty;
+									string strUrl = string.Empty;
 
-									this.GetPlainTextFromHtmlPlaceholder(stringValue.Value, out strSenderEmail, out strSenderEmailAsLink);
+									this.GetPlainTextFromHtmlPlaceholder(stringValue.Value, out strUrl, out strLinkText);
 
-									serializedPlaceholder.SetPlaceholderValueLink(strSenderEmailAsLink, strSenderEmail);
+									serializedPlaceholder.SetPlaceholderValueLink(strLinkText, strUrl);
 								}
 								else
 								{
@@ -212,8 +211,7 @@ namespace Legacy
 			byte[] bytes = new byte[strHexString.Length];
 			for (int i = 0; i < strHexString.Length; i += 2)
 			{
-				byte bVal = Convert.ToByte(strHexString.Substring(i, 2), 16);
-				bytes[i] = bVal;
+				bytes[i] = Convert.ToByte(strHexString.Substring(i, 2), 16);
 			}
 			return Encoding.ASCII.GetString(bytes).Replace("\0", "");
 		}

@@ -233,11 +233,11 @@ namespace Legacy
 			}
 
 			//remove rules dirs
-			foreach (var rule in m_rulesRemoved)
+			foreach (var ruleDirName in m_rulesRemoved)
 			{
-				if (listRelativeRulesDirs.Contains(rule, StringComparer.OrdinalIgnoreCase))
+				if (listRelativeRulesDirs.Contains(ruleDirName, StringComparer.OrdinalIgnoreCase))
 					continue;
-				string ruleDataDir = Path.Combine(basedir, rule);
+				string ruleDataDir = Path.Combine(basedir, ruleDirName);
 				if (Directory.Exists(ruleDataDir))
 					Directory.Delete(ruleDataDir, true);
 			}

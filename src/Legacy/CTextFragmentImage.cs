@@ -13,9 +13,9 @@ namespace Legacy
 			Match matchResult = m_regex.Match(strValue);
 			if (matchResult != null && matchResult.Success)
 			{
-				Group groupBlob = matchResult.Groups["source"];
-				if (groupBlob != null)
-					m_strFilePath = groupBlob.Value;
+				Group groupSource = matchResult.Groups["source"];
+				if (groupSource != null)
+					m_strFilePath = groupSource.Value;
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 			if( conditions.Count == 0 )
 				return result;
 
-			IRuleConditionDesc cond_last = conditions.Last();
+			IRuleConditionDesc lastCondition = conditions.Last();
 			
 
 			foreach( var condDesc in conditions )
@@ -28,7 +28,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 				}
 
 
-				if( !conditions.AndMode && condDesc != cond_last )
+				if( !conditions.AndMode && condDesc != lastCondition )
 					result.Add( new FilterOr() );
 			}
 			if( result.Count > 0 && result.Last() is FilterOr )

@@ -24,16 +24,13 @@ namespace SettingsConverter.ExchangeRulesPro1
 				CPhrasesDatabase phrasesDatabase = null;
 				using (FileStream fileStream = new FileStream(strPhrasesDatFilePath, FileMode.Open, FileAccess.Read))
 				{
-					var binder = new global::Common.CSerializationLegacyVersionBinder();
-
 					var serAdditionalData = new CSerializationAdditionalData(strPhrasesDatFilePath);
 
 					var decoder = new BinaryFormatter(null, new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.File, serAdditionalData));
 					decoder.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-					decoder.Binder = binder;
+					decoder.Binder = new global::Common.CSerializationLegacyVersionBinder();
 
-					var version = decoder.Deserialize(fileStream) as global::Common.CSettingsVersion;
-					serAdditionalData.Version = version;
+					serAdditionalData.Version = decoder.Deserialize(fileStream) as global::Common.CSettingsVersion;
 
 					phrasesDatabase = decoder.Deserialize(fileStream) as CPhrasesDatabase;
 				}
@@ -51,8 +48,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 					newContainer.ContainsOffensiveLanguage = container.ContainsOffensiveLanguage;
 					foreach (CPhrase phrase in container)
 					{
-						var newPhrase = phrase.Convert();
-						newContainer.Add(newPhrase);
+						newContainer.Add(phrase.Convert());
 					}
 					newPhrasesDatabase.Add(newContainer);
 				}
@@ -78,14 +74,12 @@ namespace SettingsConverter.ExchangeRulesPro1
 				if (!File.Exists(strPhrasesDatFilePath))
 					return false;
 
-				var binder = new global::Common.CSerializationLegacyVersionBinder();
-
 				using (FileStream fileStream = new FileStream(strPhrasesDatFilePath, FileMode.Open, FileAccess.Read))
 				{
 					var serAdditionalData = new CSerializationAdditionalData(strPhrasesDatFilePath);
 					var decoder = new BinaryFormatter(null, new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.File, serAdditionalData));
 					decoder.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-					decoder.Binder = binder;
+					decoder.Binder = new global::Common.CSerializationLegacyVersionBinder();
 
 					var version = decoder.Deserialize(fileStream) as global::Common.CSettingsVersion;
 					if (version.VersionNumber != 1)

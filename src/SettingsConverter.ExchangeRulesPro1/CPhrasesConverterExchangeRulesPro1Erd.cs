@@ -29,7 +29,7 @@ namespace SettingsConverter.ExchangeRulesPro1
 
             try
             {
-                CPhrasesDatabase listPhrases = null;
+                CPhrasesDatabase phrasesDatabase = null;
 
                 using (FileStream strm = new FileStream(strDatFilePath, FileMode.Open, FileAccess.Read))
                 {
@@ -48,22 +48,20 @@ namespace SettingsConverter.ExchangeRulesPro1
                     formatter.Binder = new CSerializationLegacyBinder();
 
                     formatter.Deserialize(strm);
-                    listPhrases = formatter.Deserialize(strm) as CPhrasesDatabase;
+                    phrasesDatabase = formatter.Deserialize(strm) as CPhrasesDatabase;
                 }
 
-                if (listPhrases == null) { return null; }
+                if (phrasesDatabase == null) { return null; }
 
                 PhrasesDatabase phrases = new PhrasesDatabase();
-                foreach (CPhrasesContainer phraseContainerItem in listPhrases)
+                foreach (CPhrasesContainer phraseContainerItem in phrasesDatabase)
                 {
                     PhrasesContainer phraseContainerNew = new PhrasesContainer(phraseContainerItem.Name);
                     phraseContainerNew.ContainsOffensiveLanguage = phraseContainerItem.ContainsOffensiveLanguage;
 
                     foreach (CPhrase phraseItem in phraseContainerItem)
                     {
-                        Phrase phraseNew = phraseItem.Convert();
-
-                        phraseContainerNew.Add(phraseNew);
+                        phraseContainerNew.Add(phraseItem.Convert());
                     }
 
                     phrases.Add(phraseContainerNew);

@@ -50,10 +50,10 @@ namespace SettingsConverter.ExchangeRulesPro1
 			{
 				try
 				{
-					var tracerule = new CConversionTraceItem(ruleLegacy.Name, null, EnumConversionResultState.Converted);
-					settings.Rules.Add(ConvertRule(ruleLegacy, tracerule));
+					var traceRule = new CConversionTraceItem(ruleLegacy.Name, null, EnumConversionResultState.Converted);
+					settings.Rules.Add(ConvertRule(ruleLegacy, traceRule));
 
-					trace.Add(tracerule);
+					trace.Add(traceRule);
 				}
 				catch (Exception ex)
 				{
@@ -61,8 +61,6 @@ namespace SettingsConverter.ExchangeRulesPro1
 					log.LogException(ex);
 				}
 			}
-
-			settingsLegacy.SettingsSentItemsUpdate.Convert();
 
 			var converted = new CConversionResult();
 			converted.EngineSettings = settings;
